@@ -26,15 +26,16 @@ setup() {
   cp "$t/v1/Launcher.exe" "$t/app/"; cp "$t/Darked.exe" "$t/app/bin/"
   echo "$1" >"$t/www/aversion"; echo "$2" >"$t/www/bversion"; cp "$t/v2/Launcher.exe" "$t/www/download"
 }
-# launch: runs the launcher; the pipe ends when it and every launcher it restarted have ended.
-# The bound is on the whole group, restarted launchers included.
-launch() { (cd "$t/app" && timeout 600 bash -c 'mono Launcher.exe </dev/null | cat' >"$t/out"); }
+# launch [FOLDER]: runs the launcher from FOLDER (default app); the pipe ends when it and every
+# launcher it restarted have ended. The bound is on the whole group, restarted launchers included.
+launch() { (cd "$t/${1-app}" && timeout 600 bash -c 'mono "$0" </dev/null | cat' "$t/app/Launcher.exe" >"$t/out"); }
 check() {
   if "${@:2}"; then passed=$((passed + 1)); echo "ok: $1"
   else failed=$((failed + 1)); echo "FAILED: $1"; cat "$t/out"; echo; fi
 }
 # has PATTERN: the output, its lines joined, matches PATTERN.
 has() { tr -d '\n' <"$t/out" | grep -q "$1"; }
+updated() { cmp -s "$t/app/Launcher.exe" "$t/www/download" && [ ! -e "$t/app/Launcher_old.exe" ]; }
 
 setup 1.0.0.0 1.0.0.0; serve; launch
 check "up to date" eval 'has "Checking versions..." && ! has Updating && ! has "error while updating"'
@@ -43,13 +44,19 @@ setup 2.0.0.0 1.0.0.0; launch
 check "application update" has "Updating Darked application"
 
 setup 1.0.0.0 2.0.0.0; launch
-check "launcher self-update" eval 'has "Updating Darked launcher.*Checking versions" &&
-  cmp -s "$t/app/Launcher.exe" "$t/www/download" && [ ! -e "$t/app/Launcher_old.exe" ]'
+check "launcher self-update" eval 'has "Updating Darked launcher.*Checking versions" && updated'
+setup 1.0.0.0 2.0.0.0; launch .
+check "launcher self-update from another folder" updated
 
 setup 1.0.0.0 1.0.0.0; stop; launch & run=$!
 wait_for "$t/out" "Darked ran into an error while updating." && serve; wait $run; status=$?
 # the restarted launcher got through: its "Checking versions..." and spinner end the output
 check "error and retry" eval '[ $status = 0 ] && has "updating\.Checking versions\.\.\.[-/\\|]*$"'
+# the download fails: the old launcher is put back and the retry updates it
+setup 1.0.0.0 2.0.0.0; launch & run=$!
+wait_for "$t/out" "Updating Darked launcher" && stop
+wait_for "$t/out" "error while updating" && serve; wait $run
+check "error and retry: download fails" updated
 
 echo "$passed passed, $failed failed"
 [ "$failed" = 0 ]

@@ -10,6 +10,7 @@ namespace Launcher
     {
         public static void Main(string[] args)
         {
+            Directory.SetCurrentDirectory(System.AppDomain.CurrentDomain.BaseDirectory);
             if (File.Exists("Launcher_old.exe"))
             { File.Delete("Launcher_old.exe"); }
             Console.Title = "Darked Launcher";
@@ -47,6 +48,8 @@ namespace Launcher
                 Console.Clear();
                 Console.WriteLine("Darked ran into an error while updating.");
                 var filename = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                if (!File.Exists(filename))
+                { File.Move("Launcher_old.exe", filename); }
                 Process.Start(filename);
                 System.Environment.Exit(0);
             }
