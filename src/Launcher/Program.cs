@@ -28,7 +28,7 @@ namespace Launcher
             try
             {
                 string launcherresult = wc.DownloadString("https://updates.example/bversion");
-                if (launcherresult.Contains(AssemblyName.GetAssemblyName(System.AppDomain.CurrentDomain.BaseDirectory + $"Launcher.exe").Version.ToString()))
+                if (launcherresult.Contains(AssemblyName.GetAssemblyName(System.AppDomain.CurrentDomain.BaseDirectory + "Launcher.exe").Version.ToString()))
                 {
                 }
                 else
@@ -60,7 +60,7 @@ namespace Launcher
             try
             {
                 string result = wc.DownloadString("https://updates.example/aversion");
-                if (result.Contains(AssemblyName.GetAssemblyName(System.AppDomain.CurrentDomain.BaseDirectory + $"/bin/Darked.exe").Version.ToString()))
+                if (result.Contains(AssemblyName.GetAssemblyName(System.AppDomain.CurrentDomain.BaseDirectory + "/bin/Darked.exe").Version.ToString()))
                 {
                 }
                 else
