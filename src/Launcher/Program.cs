@@ -82,7 +82,7 @@ namespace Launcher
         static void ShowSpinner()
         {
             int counter = 0;
-            for (int counter2 = 0; counter2 < 50; counter2++)
+            for (int step = 0; step < 50; step++)
             {
                 switch (counter % 4)
                 {
