@@ -43,7 +43,7 @@ namespace Launcher
                     Console.Clear();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Console.Clear();
                 Console.WriteLine("Darked ran into an error while updating.");
@@ -70,7 +70,7 @@ namespace Launcher
                     Console.Clear();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Console.Clear();
                 Console.WriteLine("Darked ran into an error while updating.");
